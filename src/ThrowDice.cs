@@ -131,6 +131,7 @@ public class ThrowDice : MonoBehaviour
     public virtual void deleteDice(bool singleDice)
     {
         (GameObject.Find("ScoreText").GetComponent(typeof(Results)) as Results).diceOnBoard[arrayPosition] = 110;            //uncalculated result for deleted dice [+100] + [110]
+        deleted = true;                                                                                                     //stops Update from writing over the 110 before the dice is gone
 
         if (singleDice) (GameObject.Find("Main Camera").GetComponent(typeof(CameraScript)) as CameraScript).playDeleteSound();
 
@@ -158,8 +159,8 @@ public class ThrowDice : MonoBehaviour
 
     public virtual void OnCollisionEnter() //ANY COLLISION EVENT
     {
-        // The upper bound of Range is exclusive for ints, so only the first five clips are picked.
-        GetComponent<AudioSource>().PlayOneShot(sounds[UnityEngine.Random.Range(0, 5)]);
+        // The upper bound of Range is exclusive for ints, so 6 lets any of the six clips be picked.
+        GetComponent<AudioSource>().PlayOneShot(sounds[UnityEngine.Random.Range(0, 6)]);
     }
 	
 	/// <summary>
