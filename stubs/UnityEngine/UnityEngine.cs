@@ -145,7 +145,7 @@ namespace UnityEngine
     {
         public GameObject gameObject { get; internal set; }
         public Transform transform => gameObject.transform;
-        public override string name { get => gameObject.name; set => gameObject.name = value; }
+        public override string name => gameObject.name;
 
         public T GetComponent<T>() => gameObject.GetComponent<T>();
 
@@ -265,7 +265,7 @@ namespace UnityEngine
     {
         Material ownMaterial;
 
-        public Material material { get => ownMaterial ??= new Material(); set => ownMaterial = value; }
+        public Material material => ownMaterial ??= new Material();
     }
 
     /// <summary>An orthographic camera, 100 pixels a unit, centred on its x.</summary>
