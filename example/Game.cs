@@ -87,7 +87,6 @@ public static class Game
     {
         var words = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
         int slot = -1;
-        float seconds = 0;
         var die = words.Length == 2 && int.TryParse(words[1], out slot) ? Die(slot) : null;
         switch (words.FirstOrDefault() + words.Length)
         {
@@ -112,7 +111,7 @@ public static class Game
             case "wipe1":
                 Input.touches = new[] { new Touch { phase = TouchPhase.Began }, new Touch { phase = TouchPhase.Began } };
                 break;
-            case "wait2" when float.TryParse(words[1], NumberStyles.Float, CultureInfo.InvariantCulture, out seconds):
+            case "wait2" when float.TryParse(words[1], NumberStyles.Float, CultureInfo.InvariantCulture, out var seconds):
                 Wait(seconds);
                 return Status();
             case "esc1":

@@ -343,21 +343,13 @@ namespace UnityEngine
     public struct Color
     {
         public float r, g, b, a;
-
-        public Color(float r, float g, float b, float a)
-        {
-            this.r = r;
-            this.g = g;
-            this.b = b;
-            this.a = a;
-        }
     }
 
     public static class Random
     {
         static System.Random generator = new System.Random();
 
-        /// <summary>An int from min up to but not max; either bound may be the larger.</summary>
+        /// <summary>An int from the smaller bound up to but not the larger; either may come first.</summary>
         public static int Range(int min, int max) => generator.Next(Math.Min(min, max), Math.Max(min, max));
 
         /// <summary>A uniformly random rotation.</summary>
