@@ -15,15 +15,15 @@ public class RollButton : MonoBehaviour
     }
 
     /// <summary>
-    /// Every tagged die gets its own coroutine, run on this button, so all dice are shaken
-    /// together.
+    /// Every tagged die runs its own coroutine, so all dice are shaken together and a die deleted
+    /// during the shake stops with it.
     /// </summary>
     public virtual void ShakeDice()
     {        
         gameObjects = GameObject.FindGameObjectsWithTag("Dice");
         for (int i = 0; i < gameObjects.Length; i++)
         {
-            StartCoroutine((gameObjects[i].GetComponent(typeof(ThrowDice)) as ThrowDice).shakeDice());
+            (gameObjects[i].GetComponent(typeof(ThrowDice)) as ThrowDice).StartCoroutine((gameObjects[i].GetComponent(typeof(ThrowDice)) as ThrowDice).shakeDice());
         }
     }
 }

@@ -116,11 +116,14 @@ public class JobTests
     public void RollAgain()
     {
         Game.Do("add");
+        Game.Do("add");
         Game.Do("wait 5");
         var die = Game.Die(0);
         Game.Do("roll");
         Game.Do("wait 0.02");
         Assert.Equal(0, Results.diceOnBoard[0]);
+        // A die deleted during the shake is pushed no more.
+        Game.Do("hold 1");
         Game.Do("wait 10");
         Assert.Equal(Top(die).ToString(), Score.text);
         Assert.Equal(Top(die), Results.diceOnBoard[0]);

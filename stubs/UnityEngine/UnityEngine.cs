@@ -39,7 +39,7 @@ namespace UnityEngine
             var due = routines.FindAll(r => r.frame < frameCount && r.time <= Time.time + 0.001f);
             routines.RemoveAll(due.Contains);
             foreach (var r in due) if (scene.Contains(r.owner.gameObject)) Resume(r.owner, r.routine);
-            destroyed.ForEach(g => Asset(g));
+            destroyed.ForEach(g => Asset(g).destroyed = true);
             destroyed.Clear();
             Input.touches = new Touch[0];
             Input.keyDown = KeyCode.None;
@@ -111,6 +111,7 @@ namespace UnityEngine
         public string tag;
         public Transform transform;
         internal List<Component> components = new List<Component>();
+        internal bool destroyed;
 
         public GameObject(string name)
         {
@@ -126,9 +127,12 @@ namespace UnityEngine
             return component;
         }
 
-        public T GetComponent<T>() => components.OfType<T>().FirstOrDefault();
+        public T GetComponent<T>() => Alive().components.OfType<T>().FirstOrDefault();
 
-        public Component GetComponent(Type type) => components.FirstOrDefault(type.IsInstanceOfType);
+        public Component GetComponent(Type type) => Alive().components.FirstOrDefault(type.IsInstanceOfType);
+
+        /// <summary>As in Unity, a destroyed object may no longer be used.</summary>
+        GameObject Alive() => destroyed ? throw new MissingReferenceException("The object " + name + " has been destroyed but you are still trying to access it.") : this;
 
         /// <summary>Calls the named method on every behaviour of this object.</summary>
         public void SendMessage(string methodName)
@@ -150,6 +154,11 @@ namespace UnityEngine
         public T GetComponent<T>() => gameObject.GetComponent<T>();
 
         public Component GetComponent(Type type) => gameObject.GetComponent(type);
+    }
+
+    public class MissingReferenceException : Exception
+    {
+        public MissingReferenceException(string message) : base(message) { }
     }
 
     public class MonoBehaviour : Component
