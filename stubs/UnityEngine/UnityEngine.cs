@@ -38,7 +38,7 @@ namespace UnityEngine
             foreach (var b in behaviours) Call(b, "Update");
             var due = routines.FindAll(r => r.frame < frameCount && r.time <= Time.time + 0.001f);
             routines.RemoveAll(due.Contains);
-            foreach (var r in due) if (scene.Contains(r.owner.gameObject)) Resume(r.owner, r.routine);
+            foreach (var r in due) if (!r.owner.gameObject.destroyed) Resume(r.owner, r.routine);
             destroyed.ForEach(g => Asset(g).destroyed = true);
             destroyed.Clear();
             Input.touches = new Touch[0];
