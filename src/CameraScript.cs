@@ -53,7 +53,7 @@ public class CameraScript : MonoBehaviour
         gameObjects = GameObject.FindGameObjectsWithTag("Dice");
         for (int i = 0; i < gameObjects.Length; i++)
         {
-            (gameObjects[i].GetComponent(typeof(ThrowDice)) as ThrowDice).deleteDice(false);
+            gameObjects[i].GetComponent<ThrowDice>().deleteDice(false);
         }
     }
 }

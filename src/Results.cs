@@ -16,7 +16,7 @@ public class Results : MonoBehaviour
 
     public virtual void Start()
     {
-        text = GetComponent(typeof(Text)) as Text;
+        text = GetComponent<Text>();
         text.text = string.Empty;
     }
 

@@ -23,7 +23,7 @@ public class RollButton : MonoBehaviour
         gameObjects = GameObject.FindGameObjectsWithTag("Dice");
         for (int i = 0; i < gameObjects.Length; i++)
         {
-            (gameObjects[i].GetComponent(typeof(ThrowDice)) as ThrowDice).StartCoroutine((gameObjects[i].GetComponent(typeof(ThrowDice)) as ThrowDice).shakeDice());
+            gameObjects[i].GetComponent<ThrowDice>().StartCoroutine(gameObjects[i].GetComponent<ThrowDice>().shakeDice());
         }
     }
 }

@@ -88,14 +88,14 @@ public class ThrowDice : MonoBehaviour
                 if (transform.position.y < 4)
                 {
                     result = GetResult();
-                    (GameObject.Find("ScoreText").GetComponent(typeof(Results)) as Results).diceOnBoard[arrayPosition] = result; //send result to the results array
+                    GameObject.Find("ScoreText").GetComponent<Results>().diceOnBoard[arrayPosition] = result; //send result to the results array
                     scoreCheck = false;
                 }
             }
             if (GetComponent<Rigidbody>().velocity.magnitude > 0.2f)                                    //if any of the dice is moving, set the result to not show 
             {
                 scoreCheck = true;                                                                      //not sending the final result until all dice stop
-                (GameObject.Find("ScoreText").GetComponent(typeof(Results)) as Results).diceOnBoard[arrayPosition] = 0;
+                GameObject.Find("ScoreText").GetComponent<Results>().diceOnBoard[arrayPosition] = 0;
                 result = 0;
             }
 
@@ -130,10 +130,10 @@ public class ThrowDice : MonoBehaviour
 
     public virtual void deleteDice(bool singleDice)
     {
-        (GameObject.Find("ScoreText").GetComponent(typeof(Results)) as Results).diceOnBoard[arrayPosition] = 110;            //uncalculated result for deleted dice [+100] + [110]
+        GameObject.Find("ScoreText").GetComponent<Results>().diceOnBoard[arrayPosition] = 110;            //uncalculated result for deleted dice [+100] + [110]
         deleted = true;                                                                                                     //stops Update from writing over the 110 before the dice is gone
 
-        if (singleDice) (GameObject.Find("Main Camera").GetComponent(typeof(CameraScript)) as CameraScript).playDeleteSound();
+        if (singleDice) GameObject.Find("Main Camera").GetComponent<CameraScript>().playDeleteSound();
 
         if (frozen) UnityEngine.Object.Destroy(glowObject);                                                                 //destroy the glow plane if frozen
         

@@ -23,8 +23,8 @@ public class diceButtonHit : MonoBehaviour
         //each new dice has to be added to the board array for calculating the total score and it has to be related to the dice itself so it can be removed easily.
         //an array has to be resized and the new dice index written to that array
 
-        System.Array.Resize<int>(ref (GameObject.Find("ScoreText").GetComponent(typeof(Results)) as Results).diceOnBoard, (GameObject.Find("ScoreText").GetComponent(typeof(Results)) as Results).diceOnBoard.Length + 1);
-        (dice.GetComponent(typeof(ThrowDice)) as ThrowDice).arrayPosition = (GameObject.Find("ScoreText").GetComponent(typeof(Results)) as Results).diceOnBoard.Length - 1;
+        System.Array.Resize<int>(ref GameObject.Find("ScoreText").GetComponent<Results>().diceOnBoard, GameObject.Find("ScoreText").GetComponent<Results>().diceOnBoard.Length + 1);
+        dice.GetComponent<ThrowDice>().arrayPosition = GameObject.Find("ScoreText").GetComponent<Results>().diceOnBoard.Length - 1;
 
         GetComponent<AudioSource>().PlayOneShot(clickSound);
     }

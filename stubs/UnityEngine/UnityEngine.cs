@@ -129,8 +129,6 @@ namespace UnityEngine
 
         public T GetComponent<T>() => Alive().components.OfType<T>().FirstOrDefault();
 
-        public Component GetComponent(Type type) => Alive().components.FirstOrDefault(type.IsInstanceOfType);
-
         /// <summary>As in Unity, a destroyed object may no longer be used.</summary>
         GameObject Alive() => destroyed ? throw new MissingReferenceException("The object " + name + " has been destroyed but you are still trying to access it.") : this;
 
@@ -152,8 +150,6 @@ namespace UnityEngine
         public override string name => gameObject.name;
 
         public T GetComponent<T>() => gameObject.GetComponent<T>();
-
-        public Component GetComponent(Type type) => gameObject.GetComponent(type);
     }
 
     public class MissingReferenceException : Exception
