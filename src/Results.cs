@@ -62,15 +62,9 @@ public class Results : MonoBehaviour
         // At 0.1 alpha per second, a fade-out from 0.5 lasts about five seconds.
         while (text.color.a > 0.01f)
         {
-            float alpha;
-            Color col;
-            Color col1;
-            float alpha1;
-            Color col2;
-            alpha = (col = (col1 = text.color)).a - 0.1f * Time.deltaTime;  //decrease the text opacity over time
-            col2 = col1;
-            alpha1 = col2.a = alpha;                                        //small helper variable and color value
-            text.color = col2;
+            Color col = text.color;                                         //small helper variable and color value
+            col.a -= 0.1f * Time.deltaTime;                                 //decrease the text opacity over time
+            text.color = col;
             yield return null;
         }
     }
@@ -81,15 +75,9 @@ public class Results : MonoBehaviour
         // transparent.
         while (text.color.a < 0.5f)
         {
-            float alpha;
-            Color col;
-            Color col1;
-            float alpha1;
-            Color col2;
-            alpha = (col = (col1 = text.color)).a + (0.1f * Time.deltaTime * 0.5f); //increase the text opacity over time
-            col2 = col1;
-            alpha1 = col2.a = alpha;                                        //small helper variable and color value
-            text.color = col2;
+            Color col = text.color;                                         //small helper variable and color value
+            col.a += 0.1f * Time.deltaTime * 0.5f;                          //increase the text opacity over time
+            text.color = col;
             yield return null;
         }
     }
