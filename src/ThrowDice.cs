@@ -75,13 +75,11 @@ public class ThrowDice : MonoBehaviour
 
     public virtual void Update()
     {
-        bool ag = true;                                                                                 //bool needed for score recalculation
-
         if (deleted == false)                                                                           //dont't change anything if dice is deleted
         {
             // A result is read only once per stop; scoreCheck is set again only after the die
             // moves faster than 0.2.
-            if (GetComponent<Rigidbody>().velocity.magnitude < 0.2f && scoreCheck == ag)
+            if (GetComponent<Rigidbody>().velocity.magnitude < 0.2f && scoreCheck)
             {
                 // A die still resting above height 4, such as one sitting on another, is not
                 // scored.
@@ -170,12 +168,10 @@ public class ThrowDice : MonoBehaviour
 	public virtual int GetResult() //GETS THE VALUE OF THE TOP FACE
 	{
         // Starts at height 0, so a face marker below y 0 is never chosen and the result stays 0.
-        int result = new int();
-        float height = new float();
-        Transform child = null;
-        foreach (Transform childTransform in transform)
+        int result = 0;
+        float height = 0;
+        foreach (Transform child in transform)
         {
-            child = childTransform;
             if (child.position.y > height)
             {
                 result = UnityScript.Lang.UnityBuiltins.parseInt(child.name);
